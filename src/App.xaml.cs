@@ -19,6 +19,7 @@ internal static partial class ClientInstallationDetector
 {
     private static void AddRoot(string path,ref ClientInstallationDetector.DetectionState e){if(!string.IsNullOrWhiteSpace(path)&&System.IO.Directory.Exists(path))e.roots.Add(System.IO.Path.GetFullPath(path));}
     private static void AddMatch(string path,ref ClientInstallationDetector.DetectionState e){if(IsClientFolder(path,ref e))e.matches.Add(path);}
+    private static bool IsClientFolder(string path,ref ClientInstallationDetector.DetectionState e){var probe=new ClientInstallationDetector.FolderProbe{path=path};return e.profile.RequiredFiles.All(probe.ContainsFile);}
     [System.Serializable]
     private sealed class PathProjection
     {
