@@ -80,9 +80,9 @@ internal static class WindowWorkArea
         // The zero rectangle is grown outward by the frame, so Right minus Left becomes the total
         // horizontal border and Bottom minus Top the total vertical border.
         Rect border = default;
-        uint dpi96 = GetDpiForWindow(handle);
+        uint dpi = GetDpiForWindow(handle);
         // A DPI of zero is replaced with 96 before the border is measured.
-        if (!AdjustWindowRectExForDpi(ref border, OverlappedWindowStyle, false, 0, dpi96 == 0 ? 96 : dpi96))
+        if (!AdjustWindowRectExForDpi(ref border, OverlappedWindowStyle, false, 0, dpi == 0 ? 96 : dpi))
             throw new InvalidOperationException("Unable to determine the window border size.");
 
         // Unlike FitLauncher, this result stays in device pixels.
