@@ -17,31 +17,27 @@ public class App:System.Windows.Application
 }
 internal static partial class ClientInstallationDetector
 {
-    internal static System.Collections.Generic.List<string> Find(Talvario.Launcher.Core.ClientProfile profile){var state=new ClientInstallationDetector.DetectionState{roots=new(System.StringComparer.OrdinalIgnoreCase),matches=new(System.StringComparer.OrdinalIgnoreCase),profile=profile};if(LauncherTestMode.Enabled)AddRoot(LauncherTestMode.ClientsRoot,ref state);else{AddRoot(System.IO.Path.Combine(System.AppContext.BaseDirectory,"Clients"),ref state);AddRoot(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles),ref state);AddRoot(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86),ref state);}foreach(var root in state.roots){AddMatch(root,ref state);foreach(var dir in System.IO.Directory.EnumerateDirectories(root))AddMatch(dir,ref state);}ClientInstallationDetector.PathProjection.CachedIdentity??=ClientInstallationDetector.PathProjection.Instance.Identity;return state.matches.OrderBy(ClientInstallationDetector.PathProjection.CachedIdentity,System.StringComparer.OrdinalIgnoreCase).ToList();}
-    internal static bool IsClientFolder(string path,Talvario.Launcher.Core.ClientProfile profile){var state=new ClientInstallationDetector.DetectionState{profile=profile};return IsClientFolder(path,ref state);}
-    private static void AddRoot(string path,ref ClientInstallationDetector.DetectionState state){if(!string.IsNullOrWhiteSpace(path)&&System.IO.Directory.Exists(path))state.roots.Add(System.IO.Path.GetFullPath(path));}
-    private static void AddMatch(string path,ref ClientInstallationDetector.DetectionState state){if(IsClientFolder(path,ref state))state.matches.Add(path);}
-    private static bool IsClientFolder(string path,ref ClientInstallationDetector.DetectionState state){var probe=new ClientInstallationDetector.FolderProbe{path=path};return state.profile.RequiredFiles.All(probe.ContainsFile);}
-    [System.Serializable]
+    internal static List<string> Find(ClientProfile profile){var state=new DetectionState{roots=new(StringComparer.OrdinalIgnoreCase),matches=new(StringComparer.OrdinalIgnoreCase),profile=profile};if(LauncherTestMode.Enabled)AddRoot(LauncherTestMode.ClientsRoot,ref state);else{AddRoot(Path.Combine(AppContext.BaseDirectory,"Clients"),ref state);AddRoot(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles),ref state);AddRoot(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86),ref state);}foreach(var root in state.roots){AddMatch(root,ref state);foreach(var dir in Directory.EnumerateDirectories(root))AddMatch(dir,ref state);}PathProjection.CachedIdentity??=PathProjection.Instance.Identity;return state.matches.OrderBy(PathProjection.CachedIdentity,StringComparer.OrdinalIgnoreCase).ToList();}
+    internal static bool IsClientFolder(string path,ClientProfile profile){var state=new DetectionState{profile=profile};return IsClientFolder(path,ref state);}
+    private static void AddRoot(string path,ref DetectionState state){if(!string.IsNullOrWhiteSpace(path)&&Directory.Exists(path))state.roots.Add(Path.GetFullPath(path));}
+    private static void AddMatch(string path,ref DetectionState state){if(IsClientFolder(path,ref state))state.matches.Add(path);}
+    private static bool IsClientFolder(string path,ref DetectionState state){var probe=new FolderProbe{path=path};return state.profile.RequiredFiles.All(probe.ContainsFile);}
     private sealed class PathProjection
     {
-        public static System.Func<string,string> CachedIdentity;
-        public static readonly ClientInstallationDetector.PathProjection Instance=new ClientInstallationDetector.PathProjection();
-        public PathProjection(){}
+        public static Func<string,string> CachedIdentity;
+        public static readonly PathProjection Instance=new PathProjection();
         internal string Identity(string s){return s;}
     }
     private sealed class FolderProbe
     {
         public string path;
-        public FolderProbe(){}
-        internal bool ContainsFile(string file){return System.IO.File.Exists(System.IO.Path.Combine(path,file));}
+        internal bool ContainsFile(string file){return File.Exists(Path.Combine(path,file));}
     }
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
     private struct DetectionState
     {
-        public System.Collections.Generic.HashSet<string> roots;
-        public System.Collections.Generic.HashSet<string> matches;
-        public Talvario.Launcher.Core.ClientProfile profile;
+        public HashSet<string> roots;
+        public HashSet<string> matches;
+        public ClientProfile profile;
     }
 }
 internal sealed class LauncherPreferences
