@@ -24,7 +24,7 @@ internal static partial class ClientInstallationDetector
     private static bool IsClientFolder(string path,ref DetectionState state){var probe=new FolderProbe{path=path};return state.profile.RequiredFiles.All(probe.ContainsFile);}
     private sealed class PathProjection
     {
-        public static Func<string,string> CachedIdentity;
+        public static Func<string,string>? CachedIdentity;
         public static readonly PathProjection Instance=new PathProjection();
         internal string Identity(string s){return s;}
     }

@@ -34,7 +34,7 @@ public partial class MainWindow : Window
         string folder = Folder.Text;
         try {
             if (preferences.VerifyBeforeLaunch && !ClientInstallationDetector.IsClientFolder(folder, Profile)) {
-                System.Windows.MessageBox.Show(this, $"The folder does not hold a complete client: {string.Join(", ", Profile.RequiredFiles)}.");
+                MessageBox.Show(this, $"The folder does not hold a complete client: {string.Join(", ", Profile.RequiredFiles)}.");
                 return;
             }
             LegacyClientRegistryCompatibility.Prepare(folder, Profile.Executable);
@@ -43,7 +43,7 @@ public partial class MainWindow : Window
             if (!string.Equals(folder, detectedFolder, StringComparison.OrdinalIgnoreCase)) preferences.CustomClientFolders[Profile.Id] = folder;
             preferences.Save();
         } catch (Exception ex) {
-            System.Windows.MessageBox.Show(this, preferences.DetailedDiagnostics ? ex.ToString() : ex.Message);
+            MessageBox.Show(this, preferences.DetailedDiagnostics ? ex.ToString() : ex.Message);
         }
     }
 
